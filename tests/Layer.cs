@@ -1,0 +1,66 @@
+using System.Globalization;
+using Dapper;
+using GALREVAN.Dictionary.SystemParameters.Business;
+using GALREVAN.RoyaltyFundsMng.ExtendBusiness;
+using GALREVAN.RoyaltyFundsMng.ExtendEntities;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
+using MySqlConnector;
+
+namespace Tests;
+
+/// <summary>
+/// The layer as the example joins it, for one new application id, on the database of the example's
+/// appsettings.json; each Get takes a new scope, so a read after a save is a real reload.
+/// </summary>
+public sealed class Layer : IDisposable
+{
+    public readonly Guid App = Guid.NewGuid();
+    private readonly WebApplication _host;
+    private readonly List<IServiceScope> _scopes = [];
+
+    public Layer(Action<IConfiguration> configure = null)
+    {
+        var builder = WebApplication.CreateBuilder(new WebApplicationOptions { ContentRootPath = AppContext.BaseDirectory });
+        builder.Configuration[$"SysParams:{App}:luong-co-so"] = "2000000";
+        builder.Configuration[$"SysParams:{App}:phan-tram-luong-co-so"] = "0.1";
+        configure?.Invoke(builder.Configuration);
+        builder.Services.RegisterRoyaltyFundsExtendMngComponents(builder.Configuration);
+        builder.Services.AddScoped<ISysParamService, SysParamService>();
+        _host = builder.Build();
+    }
+
+    public T Get<T>()
+    {
+        _scopes.Add(_host.Services.CreateScope());
+        return _scopes[^1].ServiceProvider.GetRequiredService<T>();
+    }
+
+    /// <summary>Puts a detail into the main system's table, which the recompute reads.</summary>
+    public async Task<ETLRoyaltyFundDetailsByPublishStartDate> AddDetail(Guid authorId, string published, float coefficient,
+        Action<ETLRoyaltyFundDetailsByPublishStartDate> set = null)
+    {
+        var row = new ETLRoyaltyFundDetailsByPublishStartDate
+        {
+            DetailId = Guid.NewGuid(), ApplicationId = App, AuthorId = authorId, AuthorName = $"Name {authorId}",
+            AuthorPseudonym = $"Pen {authorId}", RoleName = "Reporter", ArticleType = "news",
+            PublishStartDate = DateTime.Parse(published, CultureInfo.InvariantCulture), RoyaltyCoefficient = coefficient
+        };
+        set?.Invoke(row);
+        await using var connection = new MySqlConnection(_host.Configuration["RoyaltyFundsExtendDBSettings:ConnectionString"]);
+        await connection.ExecuteAsync(
+            @"INSERT INTO RoyaltyFundDetails (Id, ApplicationId, AuthorId, AuthorName, AuthorPseudonym, RoleName, ArticleType, Ref,
+                ArticleId, RoyaltyTypeId, StandardRoyaltyTypeId, DepartmentGroupId, ParentId, ParentStatus, PublishStartDate, RoyaltyCoefficient)
+              VALUES (@DetailId, @ApplicationId, @AuthorId, @AuthorName, @AuthorPseudonym, @RoleName, @ArticleType, @Ref,
+                @ArticleId, @RoyaltyTypeId, @StandardRoyaltyTypeId, @DepartmentGroupId, @ParentId, @ParentStatus, @PublishStartDate, @RoyaltyCoefficient)",
+            row);
+        return row;
+    }
+
+    public void Dispose()
+    {
+        _scopes.ForEach(scope => scope.Dispose());
+        ((IDisposable)_host).Dispose();
+    }
+}
