@@ -52,6 +52,7 @@ namespace GALREVAN.RoyaltyFundsMng.ExtendBusiness.Implement
                 // Each row takes the request's ArticleType, so a later save for the same type
                 // finds and replaces it.
                 item.ArticleType = eTLStaticRoyalFundDetailByAuthors.ArticleType;
+                item.ApplicationId = applicationId;
                 item.CreateTracking(Constants.UserConstants.InternalSystemUserId);
             }
             _dbContext.ETLStaticRoyalFundDetailByAuthors.AddRange(eTLStaticRoyalFundDetailByAuthors.ETLStaticRoyalFundDetailByAuthors);
