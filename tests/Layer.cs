@@ -4,7 +4,6 @@ using GALREVAN.Dictionary.SystemParameters.Business;
 using GALREVAN.RoyaltyFundsMng.ExtendBusiness;
 using GALREVAN.RoyaltyFundsMng.ExtendEntities;
 using Microsoft.AspNetCore.Builder;
-using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using MySqlConnector;
 
@@ -20,12 +19,16 @@ public sealed class Layer : IDisposable
     private readonly WebApplication _host;
     private readonly List<IServiceScope> _scopes = [];
 
-    public Layer(Action<IConfiguration> configure = null)
+    /// <summary>The application has both settings of the export, but the one named.</summary>
+    public Layer(string withoutSetting = null)
     {
         var builder = WebApplication.CreateBuilder(new WebApplicationOptions { ContentRootPath = AppContext.BaseDirectory });
-        builder.Configuration[$"SysParams:{App}:luong-co-so"] = "2000000";
-        builder.Configuration[$"SysParams:{App}:phan-tram-luong-co-so"] = "0.1";
-        configure?.Invoke(builder.Configuration);
+        var settings = new Dictionary<string, string> { ["luong-co-so"] = "2000000", ["phan-tram-luong-co-so"] = "0.1" };
+        settings.Remove(withoutSetting ?? "");
+        foreach (var (key, value) in settings)
+        {
+            builder.Configuration[$"SysParams:{App}:{key}"] = value;
+        }
         builder.Services.RegisterRoyaltyFundsExtendMngComponents(builder.Configuration);
         builder.Services.AddScoped<ISysParamService, SysParamService>();
         _host = builder.Build();
