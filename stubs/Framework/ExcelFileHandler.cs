@@ -33,13 +33,10 @@ public class ExcelFileHandler : IDisposable
     public IStyle CreateStyleTableRowRight() => CreateStyleTableRow(ExcelHAlign.HAlignRight);
     public IStyle CreateStyleTableRowLeft() => CreateStyleTableRow(ExcelHAlign.HAlignLeft);
 
-    /// <summary>The title row of the last sheet taken: bold, larger and centred.</summary>
+    /// <summary>The title row of the last sheet taken: bold and centred.</summary>
     public void StyleHeader()
     {
-        var title = _worksheet.Row(1).Style;
-        title.Font.Bold = true;
-        title.Font.FontSize = 14;
-        title.Alignment.Horizontal = XLAlignmentHorizontalValues.Center;
+        _worksheet.Row(1).Style.Font.SetBold().Alignment.SetHorizontal(XLAlignmentHorizontalValues.Center);
     }
 
     /// <summary>The workbook as xlsx, positioned at 0.</summary>
@@ -63,7 +60,6 @@ public class ExcelFileHandler : IDisposable
         // OutsideBorder is for ranges: a style standing alone takes each side.
         var border = style.Style.Border;
         border.LeftBorder = border.RightBorder = border.TopBorder = border.BottomBorder = XLBorderStyleValues.Thin;
-        style.Style.Alignment.Vertical = XLAlignmentVerticalValues.Center;
         return style;
     }
 }
