@@ -27,12 +27,14 @@ public class StaticRoyalFundDetailByAuthorsTests
     }
 
     [Fact]
-    public async Task Save_ReturnsTheRowsStampedWithTheApplicationAndArticleType()
+    public async Task Save_StampsTheRowsWithTheApplicationMonthYearAndArticleType_SoTheyListBack()
     {
         using var layer = new Layer();
-        var saved = Assert.Single(await Save(layer, "news", null, Row("An")));
-        Assert.Equal(layer.App, saved.ApplicationId);
-        Assert.Equal("news", saved.ArticleType);
+        var row = Row("An");
+        (row.Month, row.Year) = (0, 0);
+        var saved = Assert.Single(await Save(layer, "news", null, row));
+        Assert.Equal((layer.App, 2, 2024, "news"), (saved.ApplicationId, saved.Month, saved.Year, saved.ArticleType));
+        Assert.Equal(row.AuthorId, Assert.Single(await List(layer)).AuthorId);
     }
 
     [Fact]

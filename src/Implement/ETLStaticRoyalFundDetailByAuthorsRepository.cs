@@ -49,10 +49,12 @@ namespace GALREVAN.RoyaltyFundsMng.ExtendBusiness.Implement
             _dbContext.ETLStaticRoyalFundDetailByAuthors.RemoveRange(source.ToList());
             foreach (var item in eTLStaticRoyalFundDetailByAuthors.ETLStaticRoyalFundDetailByAuthors)
             {
-                // Each row takes the request's ArticleType, so a later save for the same type
-                // finds and replaces it.
+                // Each row takes the request's application, month, year and ArticleType, so a later
+                // save or list for the same ones finds it.
                 item.ArticleType = eTLStaticRoyalFundDetailByAuthors.ArticleType;
                 item.ApplicationId = applicationId;
+                item.Month = eTLStaticRoyalFundDetailByAuthors.Month;
+                item.Year = eTLStaticRoyalFundDetailByAuthors.Year;
                 item.CreateTracking(Constants.UserConstants.InternalSystemUserId);
             }
             _dbContext.ETLStaticRoyalFundDetailByAuthors.AddRange(eTLStaticRoyalFundDetailByAuthors.ETLStaticRoyalFundDetailByAuthors);
