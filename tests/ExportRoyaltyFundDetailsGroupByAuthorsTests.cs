@@ -7,7 +7,6 @@ using Xunit;
 
 namespace Tests;
 
-// The export's working copy has one fixed path, so these run one at a time, in this class alone.
 public class ExportRoyaltyFundDetailsGroupByAuthorsTests
 {
     private static readonly Guid An = Guid.NewGuid(), Binh = Guid.NewGuid();
@@ -31,7 +30,7 @@ public class ExportRoyaltyFundDetailsGroupByAuthorsTests
     private static int RowOf(IXLWorksheet sheet, Guid author) => sheet.Column("B").CellsUsed().Single(c => c.GetString() == $"Name {author}").Address.RowNumber;
 
     [Fact]
-    public async Task Export_WritesTitleDayHeadersAuthorRowsAndSums()
+    public async Task Export_WritesTitleDayHeadersAuthorRowsAndSums_OrTheHeadersAloneForAMonthWithoutRows()
     {
         using var layer = await FebruaryWithTwoAuthors();
         var sheet = await Export(layer);
@@ -52,6 +51,10 @@ public class ExportRoyaltyFundDetailsGroupByAuthorsTests
         Assert.Equal("SUM(D3:D4)", sheet.Cell("D5").FormulaA1);
         Assert.Equal("SUM(AP3:AP4)", sheet.Cell("AP5").FormulaA1);
         Assert.False(sheet.Cell("AQ5").HasFormula);
+
+        var empty = await Export(layer, month: 3);
+        Assert.Equal("Trừ định mức", empty.Cell("D2").GetString());
+        Assert.Equal("Tổng cộng", empty.Cell("A3").GetString());
     }
 
     [Fact]
@@ -61,7 +64,7 @@ public class ExportRoyaltyFundDetailsGroupByAuthorsTests
         var stored = new ETLStaticRoyalFundDetailByAuthor
         {
             AuthorId = An, AuthorName = $"Name {An}", Month = 2, Year = 2024, StaticsByMonth = [9, 9], Description = "series",
-            Deductible = 1, RemainingCoefficient = 0, TotalMoney = 0, Audio = 100, PageManager = 200, Exploit = 300,
+            Deductible = 1, RemainingCoefficient = 0, TotalMoney = 0, Audio = null, PageManager = 200, Exploit = 300,
             SupportiveWords = 400, ExceedanceBonus = 500, MonthlyQualityReward = 600, TotalAmount = 0
         };
         await layer.Get<IETLStaticRoyalFundDetailByAuthorsService>().SaveAsync(layer.App, new ETLSaveStaticsRoyalFundDetailByAuthorsRequestModel
@@ -75,8 +78,8 @@ public class ExportRoyaltyFundDetailsGroupByAuthorsTests
         Assert.Equal([1.5, 0, 2], new[] { 4, 5, 32 }.Select(c => sheet.Cell(an, c).GetDouble()));
         var payment = 3.5 * 2000000 * 0.1f;
         Assert.Equal(payment, sheet.Cell(an, 35).GetDouble(), 0.001);
-        Assert.Equal([1, 3.5, 100, 200, 300, 400, 500, 600], new[] { 33, 34, 36, 37, 38, 39, 40, 41 }.Select(c => sheet.Cell(an, c).GetDouble()));
-        Assert.Equal(payment + 2100, sheet.Cell(an, 42).GetDouble(), 0.001);
+        Assert.Equal([1, 3.5, 0, 200, 300, 400, 500, 600], new[] { 33, 34, 36, 37, 38, 39, 40, 41 }.Select(c => sheet.Cell(an, c).GetDouble()));
+        Assert.Equal(payment + 2000, sheet.Cell(an, 42).GetDouble(), 0.001);
         Assert.Equal("series", sheet.Cell(an, 43).GetString());
         var binh = RowOf(sheet, Binh);
         Assert.Equal(4, sheet.Cell(binh, 13).GetDouble());
@@ -84,16 +87,18 @@ public class ExportRoyaltyFundDetailsGroupByAuthorsTests
     }
 
     [Fact]
-    public async Task Export_FailsWithoutASettingOrData_AndLeavesNoWorkingCopy()
+    public async Task Export_FailsWithoutASetting_RunsSeveralAtOnce_AndLeavesNoWorkingCopy()
     {
         using var withoutSalary = await FebruaryWithTwoAuthors(withoutSetting: "luong-co-so");
-        var workingCopy = Path.Combine(withoutSalary.Get<IWebHostEnvironment>().WebRootPath, "ExcelTemplate", "Virtual_ExportRoyaltyFundDetailsGroupByAuthors.xlsx");
+        var folder = Path.Combine(withoutSalary.Get<IWebHostEnvironment>().WebRootPath, "ExcelTemplate");
         await Assert.ThrowsAsync<Exception>(() => Export(withoutSalary));
-        Assert.False(File.Exists(workingCopy));
+        Assert.Single(Directory.GetFiles(folder));
 
         using var layer = await FebruaryWithTwoAuthors();
-        await Assert.ThrowsAsync<Exception>(() => Export(layer, month: 3));
-        Assert.False(File.Exists(workingCopy));
-        Assert.Equal(2, (await Export(layer)).Column("B").CellsUsed().Count(c => c.GetString().StartsWith("Name ")));
+        var services = Enumerable.Range(0, 4).Select(_ => layer.Get<IExportRoyaltyFundDetailsGroupByAuthorsService>()).ToList();
+        var streams = await Task.WhenAll(services.Select(service => Task.Run(() =>
+            service.Export(layer.App, new ETLRoyaltyFundDetailsQueryModel { Month = 2, Year = 2024 }))));
+        Assert.All(streams, stream => Assert.Equal(2, new XLWorkbook(stream).Worksheet(1).Column("B").CellsUsed().Count(c => c.GetString().StartsWith("Name "))));
+        Assert.Single(Directory.GetFiles(folder));
     }
 }

@@ -37,7 +37,7 @@ namespace GALREVAN.RoyaltyFundsMng.ExtendBusiness.Excel {
 			var contenRootPath = _environment.WebRootPath;
 			var baseFolder = "ExcelTemplate";
 			var templateFile = Path.Combine(contenRootPath, baseFolder, "ExportRoyaltyFundDetailsGroupByAuthors.xlsx");
-			var vituralFile = Path.Combine(contenRootPath, baseFolder, "Virtual_ExportRoyaltyFundDetailsGroupByAuthors.xlsx");
+			var vituralFile = Path.Combine(contenRootPath, baseFolder, $"Virtual_{Guid.NewGuid()}_ExportRoyaltyFundDetailsGroupByAuthors.xlsx");
 			ExcelFileHandler? handler = null;
 			try {
 				var getStaticRoyalFundDetailByAuthor = await _eTLStaticRoyalFundDetailByAuthorsService.ListAllAsync(applicationId, queryModel);
@@ -64,8 +64,7 @@ namespace GALREVAN.RoyaltyFundsMng.ExtendBusiness.Excel {
 				// non-numeric value throws and no file is produced.
 				var salary = int.Parse(salaryColection.Value);
 				var percentage = float.Parse(percentageColection.Value);
-				// File.Copy throws if the working copy already exists, so two exports running at
-				// once on the same server collide on this fixed path.
+				// Each export fills its own working copy, so exports running at once do not collide.
 				File.Copy(templateFile, vituralFile);
 				handler = new ExcelFileHandler(vituralFile, FileMode.Open);
 				handler.DefaultConfigureExcel();
@@ -82,13 +81,13 @@ namespace GALREVAN.RoyaltyFundsMng.ExtendBusiness.Excel {
 			} finally {
 				if (handler != null)
 					handler.Dispose();
-				// Runs even on failure so the next export can copy the template again.
+				// Runs even on failure so no working copy is left behind.
 				File.Delete(vituralFile);
 			}
 		}
 		/// <summary>
-		/// Writes header, one row per author and a sums row into the first sheet; model[0] drives
-		/// the day-column count and the title, so an empty list throws here.
+		/// Writes header, one row per author and a sums row into the first sheet; the first row drives
+		/// the day-column count and the title, so an empty list gives the headers alone.
 		/// </summary>
 		private async Task BuildWorksheetList(ExcelFileHandler handler, List<ETLStaticRoyalFundDetailByAuthor> model, float percentage, int salary) {
 			//Get first worksheet from "Worksheets" collection of the workbook
@@ -112,11 +111,11 @@ namespace GALREVAN.RoyaltyFundsMng.ExtendBusiness.Excel {
 			worksheet.Range[$"C{positionHeader}"].AutofitColumns();
 			var text = "C";
 
-			// One column per day of model[0], starting at D; every author is assumed to have the
+			// One column per day of the first row, starting at D; every author is assumed to have the
 			// same number of days, otherwise later columns shift.
-			for (int i = 1; i <= model[0]?.StaticsByMonth.Count; i++) {
+			for (int i = 1; i <= model.FirstOrDefault()?.StaticsByMonth.Count; i++) {
 				text = GetNextColumnLetter(text);
-				worksheet.Range[$"{text}{positionHeader}"].Text = $"{i}/{model[0]?.Month}";
+				worksheet.Range[$"{text}{positionHeader}"].Text = $"{i}/{model.FirstOrDefault()?.Month}";
 				worksheet.Range[$"{text}{positionHeader}"].CellStyle.Font.Bold = true;
 			}
 			text = GetNextColumnLetter(text);
@@ -164,7 +163,7 @@ namespace GALREVAN.RoyaltyFundsMng.ExtendBusiness.Excel {
 			worksheet.Range[$"{text}{positionHeader}"].AutofitColumns();
 			// The title spans A to the last header column, so it widens with the day count.
 			worksheet.Range[$"A{1}:{text}{1}"].Merge();
-			worksheet.Range[$"A{1}:{text}{1}"].Value = "NHUẬN BÚT BÁO IN THÁNG " + model[0]?.Month + " NĂM " + model[0]?.Year;
+			worksheet.Range[$"A{1}:{text}{1}"].Value = "NHUẬN BÚT BÁO IN THÁNG " + model.FirstOrDefault()?.Month + " NĂM " + model.FirstOrDefault()?.Year;
 			for (int i = 0; i < model?.Count; i++) {
 				// Remaining coefficient and payment are recomputed from the JSON daily values, not
 				// read from the stored fields; those fields only decide null versus a value.
@@ -238,17 +237,16 @@ namespace GALREVAN.RoyaltyFundsMng.ExtendBusiness.Excel {
 				worksheet.Range[$"{text}{positionHeader + 1}"].CellStyle = dataStyleWithBorderCenter;
 				worksheet.Range[$"{text}{positionHeader + 1}"].CellStyle.NumberFormat = "#,##0 [$đ]";
 				text = GetNextColumnLetter(text);
-				// Total is the fresh payment plus the six bonus columns; when TotalAmount has a
-				// value, any null bonus makes this throw on the cast.
+				// Total is the fresh payment plus the six bonus columns; a null bonus counts as 0.
 				worksheet.Range[$"{text}{positionHeader + 1}"].Number = (model[i]?.TotalAmount == null)
 					? 0
 					: (sumStaticsByMonth * salary * percentage)
-					  + (double)model[i]?.Audio
-					  + (double)model[i]?.PageManager
-					  + (double)model[i]?.Exploit
-					  + (double)model[i]?.SupportiveWords
-					  + (double)model[i]?.ExceedanceBonus
-					  + (double)model[i]?.MonthlyQualityReward;
+					  + (model[i]?.Audio ?? 0)
+					  + (model[i]?.PageManager ?? 0)
+					  + (model[i]?.Exploit ?? 0)
+					  + (model[i]?.SupportiveWords ?? 0)
+					  + (model[i]?.ExceedanceBonus ?? 0)
+					  + (model[i]?.MonthlyQualityReward ?? 0);
 				worksheet.Range[$"{text}{positionHeader + 1}"].CellStyle = dataStyleWithBorderCenter;
 				worksheet.Range[$"{text}{positionHeader + 1}"].CellStyle.NumberFormat = "#,##0 [$đ]";
 				text = GetNextColumnLetter(text);
@@ -274,7 +272,7 @@ namespace GALREVAN.RoyaltyFundsMng.ExtendBusiness.Excel {
 			var assignColumnName = "D";
 			// Sums the day columns plus the ten value columns after them, starting at D; the notes
 			// column is left out.
-			for (var i = 1; i <= model[0]?.StaticsByMonth.Count + 10; i++) {
+			for (var i = 1; i <= model.FirstOrDefault()?.StaticsByMonth.Count + 10; i++) {
 				worksheet.Range[$"{assignColumnName}{posTake}"].Formula = $"SUM({assignColumnName}{2+1}:{assignColumnName}{posTake - 1})";
 				worksheet.Range[$"{assignColumnName}{posTake}"].CellStyle.NumberFormat = "0.00";
 				assignColumnName = GetNextColumnLetter(assignColumnName);
@@ -287,7 +285,7 @@ namespace GALREVAN.RoyaltyFundsMng.ExtendBusiness.Excel {
 				worksheet.Range[$"{GetColumnLetter(i)}{posTake}"].CellStyle.Font.Bold = true;
 				worksheet.Range[$"{GetColumnLetter(i)}{posTake}"].CellStyle.NumberFormat = "#,##0 [$đ]";
 			}
-            for (int i = 1;i <= model[0]?.StaticsByMonth.Count + 2; i++)
+            for (int i = 1;i <= model.FirstOrDefault()?.StaticsByMonth.Count + 2; i++)
             {
 				worksheet.Range[$"{GetColumnLetter(i + 3)}{posTake}"].CellStyle = dataStyleWithBorderCenter;
 				worksheet.Range[$"{GetColumnLetter(i + 3)}{posTake}"].CellStyle.Font.Bold = true;
