@@ -41,7 +41,6 @@ namespace GALREVAN.RoyaltyFundsMng.ExtendBusiness.Implement
         /// </summary>
         public async Task SaveAsync(Guid applicationId, ETLRoyaltyFundDetailsRequestModel queryModel)
         {
-            var connetionString = _dbContext.Database.GetConnectionString();
             var models = await SelectDataTaskStatistics(applicationId, queryModel);
             // Removing untracked entities attaches them by key for deletion, so every loaded row
             // becomes a delete.
