@@ -34,43 +34,42 @@ namespace GALREVAN.RoyaltyFundsMng.ExtendBusiness.Excel {
 		/// AuthorId, so each author appears once per month in the output.
 		/// </summary>
 		public async Task<MemoryStream> Export(Guid applicationId, ETLRoyaltyFundDetailsQueryModel queryModel) {
-			var contenRootPath = _environment.WebRootPath;
+			var webRootPath = _environment.WebRootPath;
 			var baseFolder = "ExcelTemplate";
-			var templateFile = Path.Combine(contenRootPath, baseFolder, "ExportRoyaltyFundDetailsGroupByAuthors.xlsx");
-			var vituralFile = Path.Combine(contenRootPath, baseFolder, $"Virtual_{Guid.NewGuid()}_ExportRoyaltyFundDetailsGroupByAuthors.xlsx");
+			var templateFile = Path.Combine(webRootPath, baseFolder, "ExportRoyaltyFundDetailsGroupByAuthors.xlsx");
+			var virtualFile = Path.Combine(webRootPath, baseFolder, $"Virtual_{Guid.NewGuid()}_ExportRoyaltyFundDetailsGroupByAuthors.xlsx");
 			ExcelFileHandler? handler = null;
 			try {
-				var getStaticRoyalFundDetailByAuthor = await _eTLStaticRoyalFundDetailByAuthorsService.ListAllAsync(applicationId, queryModel);
+				var savedRows = await _eTLStaticRoyalFundDetailByAuthorsService.ListAllAsync(applicationId, queryModel);
 				var getStatics = await _eTLRoyaltyFundDetailsServicecs.StaticsGroupByAuthors(applicationId, queryModel);
-				var saveDate = getStaticRoyalFundDetailByAuthor;
 				foreach (var item in getStatics) {
 					// A stored row keeps its bonuses and notes but takes the fresh daily
 					// coefficients; with no stored row, the computed row is added as is.
-					var oldData = saveDate.FirstOrDefault(x=>x.Month == item.Month && x.Year == item.Year && x.AuthorId == item.AuthorId);
+					var oldData = savedRows.FirstOrDefault(x=>x.Month == item.Month && x.Year == item.Year && x.AuthorId == item.AuthorId);
 					if(oldData != null) {
-						saveDate.Remove(oldData);
+						savedRows.Remove(oldData);
 						oldData.StaticsByMonth = item.StaticsByMonth;
 						oldData.StaticsByMonthJson = item.StaticsByMonthJson;
 						// The clone is appended at the end, so updated authors move after those
 						// left untouched and row order follows merge order, not the query.
-						saveDate.Add(oldData.Clone());
+						savedRows.Add(oldData.Clone());
 					} else {
-						saveDate.Add(item);
+						savedRows.Add(item);
 					}
 				}
-				var salaryColection = await _sysParamService.FindByKeyAsync(applicationId, "luong-co-so");
-				var percentageColection = await _sysParamService.FindByKeyAsync(applicationId, "phan-tram-luong-co-so");
+				var salaryParam = await _sysParamService.FindByKeyAsync(applicationId, "luong-co-so");
+				var percentageParam = await _sysParamService.FindByKeyAsync(applicationId, "phan-tram-luong-co-so");
 				// Both settings are parsed with the current culture; a missing key or a
 				// non-numeric value throws and no file is produced.
-				var salary = int.Parse(salaryColection.Value);
-				var percentage = float.Parse(percentageColection.Value);
+				var salary = int.Parse(salaryParam.Value);
+				var percentage = float.Parse(percentageParam.Value);
 				// Each export fills its own working copy, so exports running at once do not collide.
-				File.Copy(templateFile, vituralFile);
-				handler = new ExcelFileHandler(vituralFile, FileMode.Open);
+				File.Copy(templateFile, virtualFile);
+				handler = new ExcelFileHandler(virtualFile, FileMode.Open);
 				handler.DefaultConfigureExcel();
 				handler.GetWorksheet(0);
 
-				await BuildWorksheetList(handler, saveDate,percentage,salary);
+				await BuildWorksheetList(handler, savedRows,percentage,salary);
 
 				//Save and return the Memory Stream instance
 				return await Task.FromResult(handler.SaveMemoryStream());
@@ -82,7 +81,7 @@ namespace GALREVAN.RoyaltyFundsMng.ExtendBusiness.Excel {
 				if (handler != null)
 					handler.Dispose();
 				// Runs even on failure so no working copy is left behind.
-				File.Delete(vituralFile);
+				File.Delete(virtualFile);
 			}
 		}
 		/// <summary>
