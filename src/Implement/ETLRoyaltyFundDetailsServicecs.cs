@@ -89,14 +89,14 @@ namespace GALREVAN.RoyaltyFundsMng.ExtendBusiness.Implement
                     }
                 }
             }
-            return await ConverToGroupByAuthorsResponeseModel(authorStatic, queryModel);
+            return await ConvertToStaticRoyalFundDetailByAuthors(authorStatic, queryModel);
         }
 
         /// <summary>
         /// Produces one value per calendar day; for a February of a non-leap year the list has 28
         /// entries, index 0 being day 1. Dates outside the queried month are ignored here.
         /// </summary>
-        private async Task<List<ETLStaticRoyalFundDetailByAuthor>> ConverToGroupByAuthorsResponeseModel(List<ETLRoyaltyFundDetailsGroupByAuthorsModel> eTLRoyaltyFundDetailsGroupByAuthorsModels, ETLRoyaltyFundDetailsQueryModel queryModel)
+        private async Task<List<ETLStaticRoyalFundDetailByAuthor>> ConvertToStaticRoyalFundDetailByAuthors(List<ETLRoyaltyFundDetailsGroupByAuthorsModel> eTLRoyaltyFundDetailsGroupByAuthorsModels, ETLRoyaltyFundDetailsQueryModel queryModel)
         {
             var eTLStaticRoyalFundDetailByAuthors = new List<ETLStaticRoyalFundDetailByAuthor>();
             // Throws if Month is outside 1 to 12 or Year is outside the supported range.
